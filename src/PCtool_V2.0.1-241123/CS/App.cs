@@ -1,0 +1,10 @@
+namespace PCtool_ELMEREX {
+    using System.Windows;
+    
+    
+    /// <summary>
+    /// App
+    /// </summary>
+    public partial class App : System.Windows.Application {
+    }
+}
