@@ -29,6 +29,7 @@ namespace PCtool_ELMEREX
 
             Layer = new DrawingVisual();
             visuals.Add(Layer);
+            AddVisualChild(Layer);
         }
 
         public void SetupData(List<int> points)
