@@ -406,7 +406,7 @@ namespace PCtool_ELMEREX
                                 acklist.数据.Add((int)帧数据[4]);
                                 acklist.数据.Add((int)帧数据[5]);
                                 acklist.数据.Add((int)工具.BytesToUInt16_小端(帧数据, 6));
-                                if (len == 6)
+                                if (same == 6)
                                     acklist.数据.Add((int)工具.BytesToUInt16_小端(帧数据, 8));
                                 else
                                     acklist.数据.Add(0);
