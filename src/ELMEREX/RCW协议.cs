@@ -157,7 +157,7 @@ namespace PCtool_ELMEREX
             acklist.TYPE = 帧数据[0];
 
             byte len = 0;
-            int same = 0;
+            int 数据长度 = 0;
 
             if (acklist.TYPE == 0xFE)
             {
@@ -168,7 +168,7 @@ namespace PCtool_ELMEREX
             }
             else if (acklist.TYPE == 0xac)
             {
-                same = 帧数据[2] - 5;
+                数据长度 = 帧数据[2] - 5;
                 acklist.TYPE = (byte)(帧数据[0] & 0xff);
                 acklist.ID = 帧数据[1];
                 len = 帧数据[2];
@@ -392,7 +392,7 @@ namespace PCtool_ELMEREX
                             int type = 帧数据[4];
                             if (type == 1)
                             {
-                                if (same != 12)
+                                if (数据长度 != 12)
                                     return;
                                 acklist.数据.Add((int)帧数据[4]);
                                 acklist.数据.Add((int)帧数据[5]);
@@ -401,12 +401,12 @@ namespace PCtool_ELMEREX
                             }
                             else if (type == 2)
                             {
-                                if (same != 4 && same != 6)
+                                if (数据长度 != 4 && 数据长度 != 6)
                                     return;
                                 acklist.数据.Add((int)帧数据[4]);
                                 acklist.数据.Add((int)帧数据[5]);
                                 acklist.数据.Add((int)工具.BytesToUInt16_小端(帧数据, 6));
-                                if (same == 6)
+                                if (数据长度 == 6)
                                     acklist.数据.Add((int)工具.BytesToUInt16_小端(帧数据, 8));
                                 else
                                     acklist.数据.Add(0);
@@ -529,7 +529,7 @@ namespace PCtool_ELMEREX
                     return 工具.DataToBytes_小端(datas[0], 2);
                 case 0x11:
                     return 工具.DataToBytes_小端(datas[0], 2);
-                case 0x012:
+                case 0x12:
                     return 工具.DataToBytes_小端(datas[0], 4);
                 case 0x13:
                     {
@@ -834,13 +834,13 @@ namespace PCtool_ELMEREX
         }
 
 
-        public byte[] iap发送文件内容(int type, int id, byte[] fileDatas, ref int dataTndex, int packIndex)
+        public byte[] iap发送文件内容(int type, int id, byte[] fileDatas, ref int dataIndex, int packIndex)
         {
             type = 0xdc;
             bool over = false;
-            int liveby = fileDatas.Length - dataTndex;
-            if (liveby > 128)
-                liveby = 128;
+            int 剩余字节数 = fileDatas.Length - dataIndex;
+            if (剩余字节数 > 128)
+                剩余字节数 = 128;
             else
                 over = true;
 
@@ -857,11 +857,11 @@ namespace PCtool_ELMEREX
 
             list.Add((byte)packIndex);
             list.Add((byte)(packIndex >> 8));
-            while (liveby > 0)
+            while (剩余字节数 > 0)
             {
-                list.Add(fileDatas[dataTndex]);
-                dataTndex++;
-                liveby--;
+                list.Add(fileDatas[dataIndex]);
+                dataIndex++;
+                剩余字节数--;
             }
             list.Add(0x00);
 

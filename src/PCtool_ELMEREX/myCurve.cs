@@ -8,7 +8,7 @@ namespace PCtool_ELMEREX
     public class myCurve : FrameworkElement
     {
         static int Top_Val_Max = 100, Top_Val_Min = 0;
-        static int X_Sex = 20, Y_Sex = 20;
+        static int X_PrimaryGrid = 20, Y_PrimaryGrid = 20;
         static int Bottom = 30;
         DrawingVisual Layer = null;
 
@@ -66,7 +66,7 @@ namespace PCtool_ELMEREX
                 Point p1 = new Point(offset_x, y * y_scale + Bottom);
                 Point p2 = new Point(offset_x + RenderSize.Width, y * y_scale + Bottom);
 
-                if (y % Y_Sex == 0)
+                if (y % Y_PrimaryGrid == 0)
                 {
                     dc.DrawLine(primarygrid_pen, p1, p2);
                 }
