@@ -282,15 +282,15 @@ namespace PCtool_ELMEREX
 
                     case 0x10:
                     case 0x11:
-                        acklist.数据.Add((int)工具.BytesToUInt16_小端(帧数据, 5));
+                        acklist.数据.Add(工具.BytesToUInt16_小端(帧数据, 5));
                         break;
                     case 0x12:
                         acklist.数据.Add(工具.BytesToInt32_小端(帧数据, 5));
                         break;
                     case 0x13:
-                        acklist.数据.Add((int)工具.BytesToInt16_小端(帧数据, 5));
-                        acklist.数据.Add((int)工具.BytesToInt16_小端(帧数据, 7));
-                        acklist.数据.Add((int)工具.BytesToInt16_小端(帧数据, 9));
+                        acklist.数据.Add(工具.BytesToInt16_小端(帧数据, 5));
+                        acklist.数据.Add(工具.BytesToInt16_小端(帧数据, 7));
+                        acklist.数据.Add(工具.BytesToInt16_小端(帧数据, 9));
                         break;
                     case 0x14:
                         acklist.数据.Add(工具.BytesToInt32_小端(帧数据, 5));
@@ -301,7 +301,7 @@ namespace PCtool_ELMEREX
                     case 0x17:
                     case 0x18:
                     case 0x19:
-                        acklist.数据.Add((int)工具.BytesToUInt16_小端(帧数据, 5));
+                        acklist.数据.Add(工具.BytesToUInt16_小端(帧数据, 5));
                         break;
                     case 0x2d:
                         acklist.数据 = PPMcmd_应答(acklist.bytes.ToArray());
@@ -329,23 +329,23 @@ namespace PCtool_ELMEREX
 
                         break;
                     case 0x30:
-                        acklist.数据.Add((int)工具.BytesToUInt16_小端(帧数据, 5));
+                        acklist.数据.Add(工具.BytesToUInt16_小端(帧数据, 5));
                         break;
                     case 0x31:
                     case 0x32:
-                        acklist.数据.Add((int)工具.BytesToUInt16_小端(帧数据, 5));
-                        acklist.数据.Add((int)工具.BytesToUInt16_小端(帧数据, 7));
+                        acklist.数据.Add(工具.BytesToUInt16_小端(帧数据, 5));
+                        acklist.数据.Add(工具.BytesToUInt16_小端(帧数据, 7));
                         break;
                     case 0x33:
-                        acklist.数据.Add((int)工具.BytesToInt16_小端(帧数据, 5));
+                        acklist.数据.Add(工具.BytesToInt16_小端(帧数据, 5));
                         break;
                     case 0x40:
-                        acklist.数据.Add((int)帧数据[5]);
+                        acklist.数据.Add(帧数据[5]);
                         break;
                     case 0x41:
                     case 0x42:
-                        acklist.数据.Add((int)工具.BytesToInt16_小端(帧数据, 5));
-                        acklist.数据.Add((int)工具.BytesToInt16_小端(帧数据, 7));
+                        acklist.数据.Add(工具.BytesToInt16_小端(帧数据, 5));
+                        acklist.数据.Add(工具.BytesToInt16_小端(帧数据, 7));
                         break;
                     case 0x43:
                     case 0x44:
@@ -353,37 +353,37 @@ namespace PCtool_ELMEREX
                         acklist.数据.Add(工具.BytesToInt32_小端(帧数据, 9));
                         break;
                     case 0x47:
-                        acklist.数据.Add((int)帧数据[5]);
-                        acklist.数据.Add((int)帧数据[6]);
+                        acklist.数据.Add(帧数据[5]);
+                        acklist.数据.Add(帧数据[6]);
                         break;
                     case 0x48:
                     case 0x49:
-                        acklist.数据.Add((int)工具.BytesToInt16_小端(帧数据, 5));
-                        acklist.数据.Add((int)工具.BytesToInt16_小端(帧数据, 7));
+                        acklist.数据.Add(工具.BytesToInt16_小端(帧数据, 5));
+                        acklist.数据.Add(工具.BytesToInt16_小端(帧数据, 7));
                         break;
                     case 0x4A:
                         acklist.数据.Add(工具.BytesToInt32_小端(帧数据, 5));
                         acklist.数据.Add(工具.BytesToInt32_小端(帧数据, 9));
                         break;
                     case 0x4F:
-                        acklist.数据.Add((int)工具.BytesToUInt16_小端(帧数据, 5));
+                        acklist.数据.Add(工具.BytesToUInt16_小端(帧数据, 5));
                         break;
                     case 0x50:
-                        acklist.数据.Add((int)帧数据[5]);
+                        acklist.数据.Add(帧数据[5]);
                         break;
                     case 0x51:
                     case 0x52:
                     case 0x53:
                     case 0x54:
                     case 0x55:
-                        acklist.数据.Add((int)工具.BytesToInt16_小端(帧数据, 5));
+                        acklist.数据.Add(工具.BytesToInt16_小端(帧数据, 5));
                         break;
                     case 0x56:
                         acklist.数据.Add(工具.BytesToInt32_小端(帧数据, 5));
                         break;
                     case 0x57:
                     case 0x58:
-                        acklist.数据.Add((int)工具.BytesToInt16_小端(帧数据, 5));
+                        acklist.数据.Add(工具.BytesToInt16_小端(帧数据, 5));
                         break;
 
                     case 0x78:
@@ -394,20 +394,20 @@ namespace PCtool_ELMEREX
                             {
                                 if (数据长度 != 12)
                                     return;
-                                acklist.数据.Add((int)帧数据[4]);
-                                acklist.数据.Add((int)帧数据[5]);
-                                acklist.数据.Add((int)工具.BytesToUInt16_小端(帧数据, 6));
+                                acklist.数据.Add(帧数据[4]);
+                                acklist.数据.Add(帧数据[5]);
+                                acklist.数据.Add(工具.BytesToUInt16_小端(帧数据, 6));
                                 acklist.数据.Add(工具.BytesToInt32_小端(帧数据, 8));
                             }
                             else if (type == 2)
                             {
                                 if (数据长度 != 4 && 数据长度 != 6)
                                     return;
-                                acklist.数据.Add((int)帧数据[4]);
-                                acklist.数据.Add((int)帧数据[5]);
-                                acklist.数据.Add((int)工具.BytesToUInt16_小端(帧数据, 6));
+                                acklist.数据.Add(帧数据[4]);
+                                acklist.数据.Add(帧数据[5]);
+                                acklist.数据.Add(工具.BytesToUInt16_小端(帧数据, 6));
                                 if (数据长度 == 6)
-                                    acklist.数据.Add((int)工具.BytesToUInt16_小端(帧数据, 8));
+                                    acklist.数据.Add(工具.BytesToUInt16_小端(帧数据, 8));
                                 else
                                     acklist.数据.Add(0);
                             }
@@ -418,10 +418,10 @@ namespace PCtool_ELMEREX
                         break;
 
                     case 0x3000:
-                        acklist.数据.Add((int)帧数据[5]);
+                        acklist.数据.Add(帧数据[5]);
                         break;
                     case 0x3001:
-                        acklist.数据.Add((int)工具.BytesToInt16_小端(帧数据, 5));
+                        acklist.数据.Add(工具.BytesToInt16_小端(帧数据, 5));
                         break;
 
                     default:
