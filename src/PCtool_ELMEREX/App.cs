@@ -1,10 +1,8 @@
-namespace PCtool_ELMEREX {
-    using System.Windows;
-    
-    
-    /// <summary>
-    /// App
-    /// </summary>
-    public partial class App : System.Windows.Application {
+using System.Windows;
+
+namespace PCtool_ELMEREX
+{
+    public partial class App : Application
+    {
     }
 }
